@@ -44,7 +44,8 @@ public class Form1Tests
     }
 
     // Clicks a button of the form, types each answer into the next InputBox (Cancel once none is
-    // left) and closes each message box. Returns the message box texts.
+    // left) and closes each message box. Returns the message box texts, read from the msgbox_text
+    // field of Mono's MessageBoxForm.
     static List<string> Click(Form1 form, string button, params string[] answers)
     {
         var left = new Queue<string>(answers);
