@@ -15,6 +15,11 @@ public class Form1Tests
     static readonly string Ftp = Path.Combine(Application.StartupPath, "ftpserver", "simple_server", "cfg", "newadmins.txt");
     const string Ann = "\"Ann\"\\{\"identity\" \"admin\"} // STEAM_1:0:7\"";
 
+    // xunit's runner starts a Task.Delay just as the process ends. Under Mono, the first timer
+    // set up while the runtime shuts down can abort the process (SIGABRT) after all tests passed,
+    // so the timer is set up once here.
+    static Form1Tests() => System.Threading.Tasks.Task.Delay(1).Wait();
+
     static Control Find(Form form, string name) => form.Controls.Find(name, true)[0];
 
     // Gives users.simple.txt the lines (in code page 936) and both lists one old entry.
