@@ -41,7 +41,7 @@ namespace WindowsApplication1
             this.Button2 = new System.Windows.Forms.Button();
             this.TextBox1 = new System.Windows.Forms.TextBox();
             this.Label2 = new System.Windows.Forms.Label();
-            this.SetToolTip2(new System.Windows.Forms.ToolTip(this.components));
+            this.ToolTip1 = new System.Windows.Forms.ToolTip(this.components);
             this.GroupBox1 = new System.Windows.Forms.GroupBox();
             this.RadioButton2 = new System.Windows.Forms.RadioButton();
             this.RadioButton1 = new System.Windows.Forms.RadioButton();
@@ -88,13 +88,13 @@ namespace WindowsApplication1
             // 
             // ToolTip1
             // 
-            this.GetToolTip().AutomaticDelay = 200;
-            this.GetToolTip().AutoPopDelay = 30000;
-            this.GetToolTip().InitialDelay = 200;
-            this.GetToolTip().IsBalloon = true;
-            this.GetToolTip().ReshowDelay = 40;
-            this.GetToolTip().ToolTipIcon = System.Windows.Forms.ToolTipIcon.Info;
-            this.GetToolTip().ToolTipTitle = "提示";
+            this.ToolTip1.AutomaticDelay = 200;
+            this.ToolTip1.AutoPopDelay = 30000;
+            this.ToolTip1.InitialDelay = 200;
+            this.ToolTip1.IsBalloon = true;
+            this.ToolTip1.ReshowDelay = 40;
+            this.ToolTip1.ToolTipIcon = System.Windows.Forms.ToolTipIcon.Info;
+            this.ToolTip1.ToolTipTitle = "提示";
             // 
             // GroupBox1
             // 
@@ -248,24 +248,7 @@ namespace WindowsApplication1
         }
 
         internal System.Windows.Forms.Label Label2;
-        private System.Windows.Forms.ToolTip _ToolTip1;
-
-        /// <summary>
-        /// Accessors for the tooltip that InitializeComponent creates through SetToolTip2.
-        /// Form1_Load uses GetToolTip to attach its texts.
-        /// </summary>
-        [System.Diagnostics.DebuggerNonUserCode()]
-        internal virtual System.Windows.Forms.ToolTip GetToolTip()
-        {
-            return _ToolTip1;
-        }
-
-        [System.Diagnostics.DebuggerNonUserCode()]
-        internal virtual void SetToolTip2(System.Windows.Forms.ToolTip WithEventsValue)
-        {
-            _ToolTip1 = WithEventsValue;
-        }
-
+        internal System.Windows.Forms.ToolTip ToolTip1;
         internal System.Windows.Forms.GroupBox GroupBox1;
         internal System.Windows.Forms.RadioButton RadioButton2;
         internal System.Windows.Forms.RadioButton RadioButton1;
@@ -300,10 +283,10 @@ namespace WindowsApplication1
             RadioButton2.Text = "ftp协议服务器";
             GroupBox1.Text = "";
             string msg = "L4D2 VIP管理员添加工具 by Quanevia " + Constants.vbCrLf;
-            GetToolTip().SetToolTip(Label2, msg);
-            GetToolTip().SetToolTip(RadioButton2, @"ftp协议服务器安装 请先修改好LocalServ.xpl里的服务器信息
+            ToolTip1.SetToolTip(Label2, msg);
+            ToolTip1.SetToolTip(RadioButton2, @"ftp协议服务器安装 请先修改好LocalServ.xpl里的服务器信息
 如果原先已经安装,再次点安装会覆盖");
-            GetToolTip().SetToolTip(Label1, "服务器状态");
+            ToolTip1.SetToolTip(Label1, "服务器状态");
             mp3path = Application.StartupPath + @"\\test.mp3";
             userssimple = Application.StartupPath + @"\\simple_server\\cfg\\users.simple.txt";
             userssimplebak = Application.StartupPath + @"\\bak\\users.simple.txt";
