@@ -191,11 +191,11 @@ namespace WindowsApplication1
                 }
                 else
                 {
-                    string strLication;
-                    strLication = Interaction.InputBox("请输入玩家人气昵称(非必填)", "L4D2管理员添加工具", "", -1, -1);
+                    string nickname;
+                    nickname = Interaction.InputBox("请输入玩家人气昵称(非必填)", "L4D2管理员添加工具", "", -1, -1);
                     // InputBox returns "" both on Cancel and on an empty entry, so either one ends
                     // the click without writing anything.
-                    if (Operators.CompareString(strLication, "", false) != 0)
+                    if (Operators.CompareString(nickname, "", false) != 0)
                     {
                         string s2;
                         s2 = "";
@@ -206,18 +206,18 @@ namespace WindowsApplication1
                         var srd = new StreamReader(userssimple, Encoding.GetEncoding(936));
                         while (!srd.EndOfStream)
                         {
-                            string sr;
-                            sr = srd.ReadLine();
+                            string line;
+                            line = srd.ReadLine();
                             // Keeps every non-empty line that doesn't contain the quoted ID, so an
                             // earlier entry for the same ID is replaced instead of duplicated.
                             // Blank lines are dropped. The match is case-sensitive and works on
                             // substrings, so any line holding the quoted ID anywhere is removed.
-                            if (Strings.InStr(sr, sId, CompareMethod.Binary) == 0 & !(Operators.CompareString(sr, "", false) == 0))
-                                s2 = s2 + "\r\n" + sr;
+                            if (Strings.InStr(line, sId, CompareMethod.Binary) == 0 & !(Operators.CompareString(line, "", false) == 0))
+                                s2 = s2 + "\r\n" + line;
                         }
                         // Example: ID STEAM_1:0:1 with nickname Bob gives the line
                         // "STEAM_1:0:1"\{"identity" "MyIdentity"} 年度赞助用户 [Bob"
-                        s2 = s2 + "\r\n" + sId + @"\{""identity"" ""MyIdentity""} 年度赞助用户 [" + strLication + "\"";
+                        s2 = s2 + "\r\n" + sId + @"\{""identity"" ""MyIdentity""} 年度赞助用户 [" + nickname + "\"";
                         // The reader must be closed before the StreamWriter below reopens the same
                         // path. Otherwise the open would fail on the file still held by the
                         // reader.
@@ -229,7 +229,7 @@ namespace WindowsApplication1
                         var swr = new StreamWriter(userssimple, false, Encoding.GetEncoding(936));
                         swr.WriteLine(s2);
                         swr.Close();
-                        Interaction.MsgBox("添加 " + sId + " 为管理员 并添加赞助标签 " + strLication);
+                        Interaction.MsgBox("添加 " + sId + " 为管理员 并添加赞助标签 " + nickname);
                     }
                 }
             }
@@ -257,10 +257,10 @@ namespace WindowsApplication1
         string mp3path;
         string userssimple;
         string userssimplebak;
-        string cstr1;
-        string ftpstr1;
-        bool flag;
-        string txt;
+        string newadmins;
+        string ftpnewadmins;
+        bool writefailed;
+        string adminsteamid;
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Form1()
         {
@@ -290,8 +290,8 @@ namespace WindowsApplication1
             mp3path = Application.StartupPath + @"\\test.mp3";
             userssimple = Application.StartupPath + @"\\simple_server\\cfg\\users.simple.txt";
             userssimplebak = Application.StartupPath + @"\\bak\\users.simple.txt";
-            cstr1 = Application.StartupPath + @"\\simple_server\\cfg\\newadmins.txt";
-            ftpstr1 = Application.StartupPath + @"\\ftpserver\\simple_server\\cfg\\newadmins.txt";
+            newadmins = Application.StartupPath + @"\\simple_server\\cfg\\newadmins.txt";
+            ftpnewadmins = Application.StartupPath + @"\\ftpserver\\simple_server\\cfg\\newadmins.txt";
         }
 
         private void Button1_Click(object sender, EventArgs e)
@@ -300,7 +300,7 @@ namespace WindowsApplication1
             {
                 // Reset on every click. WriteNewAdmins sets it to true on failure, and that
                 // suppresses the success message below.
-                flag = false;
+                writefailed = false;
                 string admintxt;
                 admintxt = "";
                 if (RadioButton1.Checked)
@@ -321,7 +321,7 @@ namespace WindowsApplication1
                 steamid = Interaction.InputBox("请输入玩家STEAM ID", "L4D2管理员添加工具", "", -1, -1);
                 if (Operators.CompareString(steamid, "", false) != 0)
                 {
-                    txt = Strings.Trim(steamid);
+                    adminsteamid = Strings.Trim(steamid);
                     if (RadioButton1.Checked)
                     {
                         Label1.Text = "安装服务器管理员 " + admintxt;
@@ -330,22 +330,22 @@ namespace WindowsApplication1
                         var srd = new StreamReader(userssimple, Encoding.GetEncoding(936));
                         while (!srd.EndOfStream)
                         {
-                            string sr;
-                            sr = srd.ReadLine();
-                            if (Strings.InStr(sr, admintxt, CompareMethod.Binary) == 0 & !(Operators.CompareString(sr, "", false) == 0))
-                                s = s + "\r\n" + sr;
+                            string line;
+                            line = srd.ReadLine();
+                            if (Strings.InStr(line, admintxt, CompareMethod.Binary) == 0 & !(Operators.CompareString(line, "", false) == 0))
+                                s = s + "\r\n" + line;
                         }
 
                         // Example: nickname Tom and ID STEAM_1:0:1 give the line "Tom"\{"identity"
                         // "admin"} // STEAM_1:0:1"
-                        s = s + "\r\n" + admintxt + @"\{""identity"" ""admin""} // " + txt + "\"";
+                        s = s + "\r\n" + admintxt + @"\{""identity"" ""admin""} // " + adminsteamid + "\"";
                         srd.Close();
                         srd.Dispose();
                         var swr = new StreamWriter(userssimple, false, Encoding.GetEncoding(936));
                         swr.WriteLine(s);
                         swr.Close();
                         WriteNewAdmins();
-                        if (!flag)
+                        if (!writefailed)
                             Interaction.MsgBox("服务器管理员 " + admintxt + " 添加成功 赶快享受吧! :)");
                     }
 
@@ -354,7 +354,7 @@ namespace WindowsApplication1
                     if (RadioButton2.Checked)
                     {
                         WriteNewAdmins();
-                        if (!flag)
+                        if (!writefailed)
                             Interaction.MsgBox("服务器管理员添加成功 赶快享受吧!", MsgBoxStyle.OkOnly);
                     }
                 }
@@ -390,7 +390,7 @@ namespace WindowsApplication1
                     // The new entry, "void", the U+0002 separator and the trimmed ID, is placed
                     // before the lines kept from the file. The newest admin is therefore always
                     // the first line.
-                    s1 = "void" + '\u0002' + txt + s1;
+                    s1 = "void" + '\u0002' + adminsteamid + s1;
                     sr.Close();
                     sr.Dispose();
                     var sw = new StreamWriter(userssimplebak, false, Encoding.Default);
@@ -399,7 +399,7 @@ namespace WindowsApplication1
                 }
                 else
                 {
-                    s1 = "void" + '\u0002' + txt;
+                    s1 = "void" + '\u0002' + adminsteamid;
                     // GetEncoding(0) is the system's default ANSI code page, the same encoding as
                     // Encoding.Default used in the other branch.
                     var sw = new StreamWriter(userssimplebak, true, Encoding.GetEncoding(0));
@@ -407,11 +407,11 @@ namespace WindowsApplication1
                     sw.Close();
                 }
 
-                sb = Microsoft.VisualBasic.FileSystem.Dir(cstr1, FileAttribute.Normal);
+                sb = Microsoft.VisualBasic.FileSystem.Dir(newadmins, FileAttribute.Normal);
                 s2 = "";
                 if (Operators.CompareString(sb, "", false) != 0)
                 {
-                    var sr = new StreamReader(cstr1, Encoding.GetEncoding(0));
+                    var sr = new StreamReader(newadmins, Encoding.GetEncoding(0));
                     while (!sr.EndOfStream)
                     {
                         line = sr.ReadLine();
@@ -421,42 +421,42 @@ namespace WindowsApplication1
                     s2 = "" + s2;
                     sr.Close();
                     sr.Dispose();
-                    var sw = new StreamWriter(cstr1, false, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(newadmins, false, Encoding.GetEncoding(0));
                     sw.WriteLine(s2);
                     sw.Close();
                 }
                 else
                 {
                     s2 = "";
-                    var sw = new StreamWriter(cstr1, true, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(newadmins, true, Encoding.GetEncoding(0));
                     sw.WriteLine(s2);
                     sw.Close();
                 }
 
                 // This path is the copy under ftpserver that is meant for upload. It gets the same
                 // "void" plus U+0002 entry as the backup list.
-                sc = Microsoft.VisualBasic.FileSystem.Dir(ftpstr1, FileAttribute.Normal);
+                sc = Microsoft.VisualBasic.FileSystem.Dir(ftpnewadmins, FileAttribute.Normal);
                 s3 = "";
                 if (Operators.CompareString(sc, "", false) != 0)
                 {
-                    var sr = new StreamReader(ftpstr1, Encoding.GetEncoding(0));
+                    var sr = new StreamReader(ftpnewadmins, Encoding.GetEncoding(0));
                     while (!sr.EndOfStream)
                     {
                         line = sr.ReadLine();
                         if (Strings.InStr(Strings.LCase(line), "", CompareMethod.Binary) == 0)
                             s3 = s3 + "\r\n" + line;
                     }
-                    s3 = "void" + '\u0002' + txt + s3;
+                    s3 = "void" + '\u0002' + adminsteamid + s3;
                     sr.Close();
                     sr.Dispose();
-                    var sw = new StreamWriter(ftpstr1, false, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(ftpnewadmins, false, Encoding.GetEncoding(0));
                     sw.WriteLine(s3);
                     sw.Close();
                 }
                 else
                 {
-                    s3 = "void" + '\u0002' + txt;
-                    var sw = new StreamWriter(ftpstr1, true, Encoding.GetEncoding(0));
+                    s3 = "void" + '\u0002' + adminsteamid;
+                    var sw = new StreamWriter(ftpnewadmins, true, Encoding.GetEncoding(0));
                     sw.WriteLine(s3);
                     sw.Close();
                 }
@@ -465,7 +465,7 @@ namespace WindowsApplication1
             {
                 // Signals Button1_Click that a write failed, so it skips its success message. The
                 // error box here is then the only feedback the user sees.
-                flag = true;
+                writefailed = true;
                 Interaction.MsgBox("写入出错, 请重试一次就OK.", MsgBoxStyle.Critical);
             }
         }
