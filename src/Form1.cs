@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 using System.IO;
 using System.Text;
 
@@ -21,7 +20,7 @@ namespace WindowsApplication1
             try
             {
                 // components stays null if no component ever registered with the container.
-                if (disposing && components is object)
+                if (disposing && components != null)
                 {
                     components.Dispose();
                 }
@@ -185,7 +184,7 @@ namespace WindowsApplication1
             {
                 // Compares with the placeholder text that the designer and Form1_Load put into the
                 // box. The comparison is binary and case-sensitive.
-                if (Operators.CompareString(TextBox1.Text, "请填写正确的STEAM ID", false) == 0)
+                if (TextBox1.Text == "请填写正确的STEAM ID")
                 {
                     Interaction.MsgBox("请填写正确的STEAM ID");
                 }
@@ -195,7 +194,7 @@ namespace WindowsApplication1
                     nickname = Interaction.InputBox("请输入玩家人气昵称(非必填)", "L4D2管理员添加工具", "", -1, -1);
                     // InputBox returns "" both on Cancel and on an empty entry, so either one ends
                     // the click without writing anything.
-                    if (Operators.CompareString(nickname, "", false) != 0)
+                    if (nickname != "")
                     {
                         string s2;
                         s2 = "";
@@ -212,7 +211,7 @@ namespace WindowsApplication1
                             // earlier entry for the same ID is replaced instead of duplicated.
                             // Blank lines are dropped. The match is case-sensitive and works on
                             // substrings, so any line holding the quoted ID anywhere is removed.
-                            if (Strings.InStr(line, sId, CompareMethod.Binary) == 0 & !(Operators.CompareString(line, "", false) == 0))
+                            if (Strings.InStr(line, sId, CompareMethod.Binary) == 0 && line != "")
                                 s2 = s2 + "\r\n" + line;
                         }
                         // Example: ID STEAM_1:0:1 with nickname Bob gives the line
@@ -306,7 +305,7 @@ namespace WindowsApplication1
                 if (RadioButton1.Checked)
                 {
                     admintxt = Interaction.InputBox("请输入服务器管理员昵称", "L4D2管理员添加工具", "", -1, -1);
-                    if (Operators.CompareString(admintxt, "", false) == 0 | Operators.CompareString(admintxt, "", false) == 0)
+                    if (admintxt == "" || admintxt == "")
                     {
                         Interaction.MsgBox("无效输入", MsgBoxStyle.Critical);
                         return;
@@ -319,7 +318,7 @@ namespace WindowsApplication1
 
                 string steamid;
                 steamid = Interaction.InputBox("请输入玩家STEAM ID", "L4D2管理员添加工具", "", -1, -1);
-                if (Operators.CompareString(steamid, "", false) != 0)
+                if (steamid != "")
                 {
                     adminsteamid = Strings.Trim(steamid);
                     if (RadioButton1.Checked)
@@ -332,7 +331,7 @@ namespace WindowsApplication1
                         {
                             string line;
                             line = srd.ReadLine();
-                            if (Strings.InStr(line, admintxt, CompareMethod.Binary) == 0 & !(Operators.CompareString(line, "", false) == 0))
+                            if (Strings.InStr(line, admintxt, CompareMethod.Binary) == 0 && line != "")
                                 s = s + "\r\n" + line;
                         }
 
@@ -378,7 +377,7 @@ namespace WindowsApplication1
                 // file by opening it in append mode.
                 sa = Microsoft.VisualBasic.FileSystem.Dir(userssimplebak, FileAttribute.Normal);
                 s1 = "";
-                if (Operators.CompareString(sa, "", false) != 0)
+                if (sa != "")
                 {
                     var sr = new StreamReader(userssimplebak, Encoding.Default);
                     while (!sr.EndOfStream)
@@ -409,7 +408,7 @@ namespace WindowsApplication1
 
                 sb = Microsoft.VisualBasic.FileSystem.Dir(newadmins, FileAttribute.Normal);
                 s2 = "";
-                if (Operators.CompareString(sb, "", false) != 0)
+                if (sb != "")
                 {
                     var sr = new StreamReader(newadmins, Encoding.GetEncoding(0));
                     while (!sr.EndOfStream)
@@ -437,7 +436,7 @@ namespace WindowsApplication1
                 // "void" plus U+0002 entry as the backup list.
                 sc = Microsoft.VisualBasic.FileSystem.Dir(ftpnewadmins, FileAttribute.Normal);
                 s3 = "";
-                if (Operators.CompareString(sc, "", false) != 0)
+                if (sc != "")
                 {
                     var sr = new StreamReader(ftpnewadmins, Encoding.GetEncoding(0));
                     while (!sr.EndOfStream)
