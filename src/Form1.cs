@@ -190,23 +190,19 @@ namespace WindowsApplication1
                 }
                 else
                 {
-                    string nickname;
-                    nickname = Interaction.InputBox("请输入玩家人气昵称(非必填)", "L4D2管理员添加工具", "", -1, -1);
+                    string nickname = Interaction.InputBox("请输入玩家人气昵称(非必填)", "L4D2管理员添加工具", "", -1, -1);
                     // InputBox returns "" both on Cancel and on an empty entry, so either one ends
                     // the click without writing anything.
                     if (nickname != "")
                     {
-                        string s2;
-                        s2 = "";
-                        string sId;
-                        sId = "\"" + TextBox1.Text + "\"";
+                        string s2 = "";
+                        string sId = "\"" + TextBox1.Text + "\"";
                         // The file is read and rewritten with code page 936, so the Chinese tag
                         // and names survive the round trip. Both sides must use the same encoding.
                         var srd = new StreamReader(userssimple, Encoding.GetEncoding(936));
                         while (!srd.EndOfStream)
                         {
-                            string line;
-                            line = srd.ReadLine();
+                            string line = srd.ReadLine();
                             // Keeps every non-empty line that doesn't contain the quoted ID, so an
                             // earlier entry for the same ID is replaced instead of duplicated.
                             // Blank lines are dropped. The match is case-sensitive and works on
@@ -281,8 +277,7 @@ namespace WindowsApplication1
             RadioButton1.Text = "本地服务器";
             RadioButton2.Text = "ftp协议服务器";
             GroupBox1.Text = "";
-            string msg = "L4D2 VIP管理员添加工具 by Quanevia " + Constants.vbCrLf;
-            ToolTip1.SetToolTip(Label2, msg);
+            ToolTip1.SetToolTip(Label2, "L4D2 VIP管理员添加工具 by Quanevia " + Constants.vbCrLf);
             ToolTip1.SetToolTip(RadioButton2, @"ftp协议服务器安装 请先修改好LocalServ.xpl里的服务器信息
 如果原先已经安装,再次点安装会覆盖");
             ToolTip1.SetToolTip(Label1, "服务器状态");
@@ -300,8 +295,7 @@ namespace WindowsApplication1
                 // Reset on every click. WriteNewAdmins sets it to true on failure, and that
                 // suppresses the success message below.
                 writefailed = false;
-                string admintxt;
-                admintxt = "";
+                string admintxt = "";
                 if (RadioButton1.Checked)
                 {
                     admintxt = Interaction.InputBox("请输入服务器管理员昵称", "L4D2管理员添加工具", "", -1, -1);
@@ -316,21 +310,18 @@ namespace WindowsApplication1
                     admintxt = "\"" + admintxt + "\"";
                 }
 
-                string steamid;
-                steamid = Interaction.InputBox("请输入玩家STEAM ID", "L4D2管理员添加工具", "", -1, -1);
+                string steamid = Interaction.InputBox("请输入玩家STEAM ID", "L4D2管理员添加工具", "", -1, -1);
                 if (steamid != "")
                 {
                     adminsteamid = Strings.Trim(steamid);
                     if (RadioButton1.Checked)
                     {
                         Label1.Text = "安装服务器管理员 " + admintxt;
-                        string s;
-                        s = "";
+                        string s = "";
                         var srd = new StreamReader(userssimple, Encoding.GetEncoding(936));
                         while (!srd.EndOfStream)
                         {
-                            string line;
-                            line = srd.ReadLine();
+                            string line = srd.ReadLine();
                             if (Strings.InStr(line, admintxt, CompareMethod.Binary) == 0 && line != "")
                                 s = s + "\r\n" + line;
                         }
