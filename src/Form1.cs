@@ -390,9 +390,7 @@ namespace WindowsApplication1
                 else
                 {
                     s1 = "void" + '\u0002' + adminsteamid;
-                    // GetEncoding(0) is the system's default ANSI code page, the same encoding as
-                    // Encoding.Default used in the other branch.
-                    var sw = new StreamWriter(userssimplebak, true, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(userssimplebak, true, Encoding.Default);
                     sw.WriteLine(s1);
                     sw.Close();
                 }
@@ -401,7 +399,7 @@ namespace WindowsApplication1
                 s2 = "";
                 if (sb != "")
                 {
-                    var sr = new StreamReader(newadmins, Encoding.GetEncoding(0));
+                    var sr = new StreamReader(newadmins, Encoding.Default);
                     while (!sr.EndOfStream)
                     {
                         line = sr.ReadLine();
@@ -411,14 +409,14 @@ namespace WindowsApplication1
                     s2 = "" + s2;
                     sr.Close();
                     sr.Dispose();
-                    var sw = new StreamWriter(newadmins, false, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(newadmins, false, Encoding.Default);
                     sw.WriteLine(s2);
                     sw.Close();
                 }
                 else
                 {
                     s2 = "";
-                    var sw = new StreamWriter(newadmins, true, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(newadmins, true, Encoding.Default);
                     sw.WriteLine(s2);
                     sw.Close();
                 }
@@ -429,7 +427,7 @@ namespace WindowsApplication1
                 s3 = "";
                 if (sc != "")
                 {
-                    var sr = new StreamReader(ftpnewadmins, Encoding.GetEncoding(0));
+                    var sr = new StreamReader(ftpnewadmins, Encoding.Default);
                     while (!sr.EndOfStream)
                     {
                         line = sr.ReadLine();
@@ -439,14 +437,14 @@ namespace WindowsApplication1
                     s3 = "void" + '\u0002' + adminsteamid + s3;
                     sr.Close();
                     sr.Dispose();
-                    var sw = new StreamWriter(ftpnewadmins, false, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(ftpnewadmins, false, Encoding.Default);
                     sw.WriteLine(s3);
                     sw.Close();
                 }
                 else
                 {
                     s3 = "void" + '\u0002' + adminsteamid;
-                    var sw = new StreamWriter(ftpnewadmins, true, Encoding.GetEncoding(0));
+                    var sw = new StreamWriter(ftpnewadmins, true, Encoding.Default);
                     sw.WriteLine(s3);
                     sw.Close();
                 }
