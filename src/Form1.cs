@@ -8,7 +8,6 @@ using System.Text;
 
 namespace WindowsApplication1
 {
-    [global::Microsoft.VisualBasic.CompilerServices.DesignerGenerated()]
     public class Form1 : System.Windows.Forms.Form
     {
         private System.ComponentModel.IContainer components;
@@ -256,7 +255,6 @@ namespace WindowsApplication1
         string ftpnewadmins;
         bool writefailed;
         string adminsteamid;
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public Form1()
         {
             // Load is only raised when the form is first shown, so subscribing before
@@ -265,7 +263,6 @@ namespace WindowsApplication1
             this.InitializeComponent();
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Form1_Load(object sender, EventArgs e)
         {
             this.Text = "L4D2管理员添加工具";
