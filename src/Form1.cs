@@ -227,7 +227,7 @@ namespace WindowsApplication1
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Any exception ends up here, whether from a missing file or a locked file. The
                 // user only sees a generic retry message.
@@ -350,7 +350,7 @@ namespace WindowsApplication1
                     Interaction.MsgBox("无效的STEAM ID", MsgBoxStyle.Critical);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Interaction.MsgBox("写入出错, 请重试一次就OK.", MsgBoxStyle.Critical);
             }
@@ -446,7 +446,7 @@ namespace WindowsApplication1
                     sw.Close();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Signals Button1_Click that a write failed, so it skips its success message. The
                 // error box here is then the only feedback the user sees.
